@@ -18,10 +18,12 @@ public class Chunk : MonoBehaviour
 		transform.position = ScenarioManager.NextChunkPosition;
 
 		ScenarioManager.Instance.RegisterChunk(this);
+		ScenarioManager.CleanChunks += HandleCleanChunks;
 	}
 
 	private void HandleCleanChunks()
 	{
+		ScenarioManager.CleanChunks -= HandleCleanChunks;
 		Destroy(gameObject);
 	}
 

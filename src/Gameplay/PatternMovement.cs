@@ -569,7 +569,7 @@ namespace Gameplay
 				i *= 3;
 			}
 
-			return GetFirstDerivative(points[i], points[i + 1], points[i + 2], points[i + 3], t) - transform.localPosition;
+			return GetFirstDerivative(points[i], points[i + 1], points[i + 2], points[i + 3], t);
 		}
 
 		//Returns the orientation normalized.

@@ -1,0 +1,6 @@
+namespace Kanga
+{
+    public class ResponseObjectHandler
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace KangaObjects
+{
+	[System.Serializable]
+	public class PurchaseRule : Kanga.ServerObjectDocument
+	{
+	}
+}
