@@ -1,8 +1,10 @@
 // Stand-in for the ad network SDKs (IronSource, MoPub, AppOnBoard), which are not rebuilt here.
 // Each call is answered at once: loads succeed, shows play to their end, nothing is capped and
-// videos are available. Only a test's own call makes the next load or show fail, or closes the
+// videos are available. A failed banner load is answered on the next frame, as a network's answer
+// comes after the request. Only a test's own call makes the next load or show fail, or closes the
 // next video before its reward. The banner's shown state and position are this stand-in's screen.
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace Core.Ads
@@ -61,6 +63,7 @@ namespace Core.Ads
 		public bool DealPlayable;
 
 		private bool m_interstitialLoaded;
+		private MonoBehaviour m_host;
 
 		public bool BannerShown { get; private set; }
 
@@ -91,6 +94,7 @@ namespace Core.Ads
 
 		public void Init(GameObject host)
 		{
+			m_host = host.GetComponent<MonoBehaviour>();
 		}
 
 		public void OnEnable()
@@ -190,11 +194,17 @@ namespace Core.Ads
 		{
 			if (TakeFailure(out int errorCode))
 			{
-				OnBannerAdLoadFailedEvent?.Invoke(errorCode.ToString());
+				m_host.StartCoroutine(FailBannerLoadNextFrame(errorCode.ToString()));
 				return;
 			}
 			BannerShown = true;
 			OnBannerAdLoadedEvent?.Invoke();
+		}
+
+		private IEnumerator FailBannerLoadNextFrame(string error)
+		{
+			yield return null;
+			OnBannerAdLoadFailedEvent?.Invoke(error);
 		}
 
 		public void DestroyBanner()
