@@ -1,17 +1,10 @@
-using System.Collections.Generic;
-using Kanga;
-
 namespace KangaObjects
 {
+	/// <summary>
+	/// The player's items: a document of balances by code, read as a Bank's are.
+	/// </summary>
 	[System.Serializable]
-	public class Inventory : ServerObjectDocument
+	public class Inventory : Bank
 	{
-		public Dictionary<string, int> balances;
-
-		protected override void AddMappings()
-		{
-			base.AddMappings();
-			AddMapping("balances", () => this.balances, false);
-		}
 	}
 }
