@@ -39,14 +39,6 @@ namespace Tests
 			return result;
 		}
 
-		private static void Frames(int count, float deltaTime)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				EngineLoop.Step(deltaTime);
-			}
-		}
-
 		[Fact]
 		public void InterstitialWithoutAGateOrRefusedOrFailingCallsOnFinishAtOnce()
 		{
@@ -143,9 +135,9 @@ namespace Tests
 			AdsManager.VideoResult? result = null;
 			AdsProviderBase.CloseNextVideoBeforeReward();
 			m_ads.ShowUserRequestedAd(r => result = r, "shop");
-			Frames(7, 0.25f);
+			SceneTest.Frames(7, 0.25f);
 			Assert.Null(result);
-			Frames(2, 0.25f);
+			SceneTest.Frames(2, 0.25f);
 			Assert.Equal(AdsManager.VideoResult.Skipped, result);
 			Assert.True(AudioManager.Instance.AudioEnabled);
 		}
@@ -166,16 +158,16 @@ namespace Tests
 		{
 			AdsProviderBase banner = m_ads.GetBannerAdsProvider();
 			MarketEvents.SendProductsFetchedEvent();
-			Frames(19, 0.25f);
+			SceneTest.Frames(19, 0.25f);
 			Assert.False(banner.BannerShown);
 			AdsProviderBase.FailNext(1);
-			Frames(2, 0.25f);
+			SceneTest.Frames(2, 0.25f);
 			Assert.False(banner.BannerShown);
 
 			// The failed load is retried after 10 s, twice the first wait.
-			Frames(38, 0.25f);
+			SceneTest.Frames(38, 0.25f);
 			Assert.False(banner.BannerShown);
-			Frames(6, 0.25f);
+			SceneTest.Frames(6, 0.25f);
 			Assert.True(banner.BannerShown);
 
 			m_ads.SetBannerPosition(AdsManager.BannerPosition.TOP);

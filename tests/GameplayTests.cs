@@ -292,10 +292,8 @@ namespace Tests
 		[Fact]
 		public void SplinePlacerSpawnsItsObjectAlongTheSplineUnderItself()
 		{
-			GameObject placerObject = new GameObject("Coins");
-			PatternMovement spline = placerObject.AddComponent<PatternMovement>();
-			EngineLoop.SetField(spline, "m_type", PatternMovement.TYPE.SPLINE);
-			spline.InitSpline();
+			PatternMovement spline = AddSpline(0);
+			GameObject placerObject = spline.gameObject;
 			SplinePlacer placer = placerObject.AddComponent<SplinePlacer>();
 			EngineLoop.SetField(placer, "m_objectToSpawn", new GameObject("Coin"));
 

@@ -23,7 +23,7 @@ namespace Tests
 			Ranking.Clear();
 		}
 
-		protected static void Frames(int count, float deltaTime)
+		internal static void Frames(int count, float deltaTime)
 		{
 			for (int i = 0; i < count; i++)
 			{

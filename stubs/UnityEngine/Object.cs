@@ -134,14 +134,8 @@ namespace UnityEngine
 
 		public T GetComponent<T>()
 		{
-			foreach (Component component in m_components)
-			{
-				if (component is T found && !component.m_destroyed)
-				{
-					return found;
-				}
-			}
-			return default;
+			T[] found = GetComponents<T>();
+			return found.Length > 0 ? found[0] : default;
 		}
 
 		public T[] GetComponents<T>()
