@@ -296,12 +296,14 @@ namespace Tests
 			GameObject placerObject = spline.gameObject;
 			SplinePlacer placer = placerObject.AddComponent<SplinePlacer>();
 			EngineLoop.SetField(placer, "m_objectToSpawn", new GameObject("Coin"));
+			EngineLoop.SetField(placer, "m_faceDirection", true);
 
 			EngineLoop.Step(0.1f);
 			Assert.Equal(3, placerObject.transform.childCount);
 			Vector3[] expected = { spline.GetPoint(0), spline.GetPoint(1f / 3), spline.GetPoint(2f / 3) };
 			Assert.Equal(expected, Enumerable.Range(0, 3).Select(i => placerObject.transform.GetChild(i).position));
 			Assert.Equal(new Vector3(2, 0, 0), expected[1]);
+			Assert.All(Enumerable.Range(0, 3), i => Assert.Equal(new Vector3(1, 0, 0), placerObject.transform.GetChild(i).forward));
 		}
 	}
 }

@@ -150,6 +150,7 @@ namespace Tests
 				AnalyticUAEvents.TryToSendEventYSessionsInXHours();
 			});
 			Assert.Empty(log);
+			Assert.Equal(2, ((ArrayList)JSON.JsonDecode(SaveDataManager.GetString(TIMESTAMPS, AnalyticUAEvents.EVENT_YSESSIONINXHOURS_ID, null))).Count);
 
 			log = LogWhile(() =>
 			{

@@ -60,7 +60,7 @@ namespace Gameplay
 							}
 
 							spawned.transform.LookAt(
-								transform.localPosition + pattern.GetDirection(stepSize),
+								spawnPos + pattern.GetDirection(stepSize),
 								upVector
 							);
 						}

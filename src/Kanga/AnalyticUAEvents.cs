@@ -223,6 +223,7 @@ namespace Kanga
             long time = Date.GetEpochTimeMills();
             timeStampList.Add(time);
             AnalyzeTimeStamps(ref timeStampList, countRequeriment, millisWindow, eventID);
+            SaveList(ref timeStampList, eventID);
         }
         private static void SendEventGenericPeriodStart(ref List<long> timeStampListStart, int timeRequeriment, int millisWindow, string eventID)
         {
