@@ -1,15 +1,14 @@
-using System.Collections.Generic;
 using Core.Utils;
 
 namespace Core.Audio
 {
     /// <summary>
-    /// The sound device is the host's: this keeps only the audio state that the game sets.
+    /// The sound device is the host's: this keeps only whether audio is enabled, which the game
+    /// reads back; channels are the device's.
     /// </summary>
     public class AudioManager : MonoSingleton<AudioManager>
     {
         private bool m_audioEnabled = true;
-        private HashSet<int> m_playingChannels = new HashSet<int>();
 
         public bool AudioEnabled => m_audioEnabled;
 
@@ -24,7 +23,6 @@ namespace Core.Audio
 
         public void UnpauseChannel(int channel, float fadeTime)
         {
-            m_playingChannels.Add(channel);
         }
     }
 }
