@@ -246,6 +246,9 @@ namespace Tests
 		public void SplineMovesAlongItsPointsAndFacesAlongTheCurveWhereverItStands()
 		{
 			PatternMovement spline = AddSpline(5);
+			GameObject track = new GameObject("Track");
+			track.transform.position = new Vector3(0, 0, 10);
+			spline.transform.parent = track.transform;
 			spline.Orientate = true;
 			spline.Play(null);
 

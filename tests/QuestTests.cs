@@ -61,6 +61,8 @@ namespace Tests
 			Assert.True(group.CheckEvent("coin"));
 			Assert.Equal(1, jump.Checks);
 			Assert.Equal(2, coin.Checks);
+			group.Reset();
+			Assert.False(group.CheckEvent("coin"));
 			Assert.True(new QuestAnd("empty", m_subQuest).CheckEvent("any"));
 		}
 

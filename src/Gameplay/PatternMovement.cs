@@ -296,7 +296,7 @@ namespace Gameplay
 
 			// The up hint comes from the object's own current axes, so it follows whatever
 			// rotation the object already has.
-			transform.LookAt(transform.localPosition + GetDirection(distanceAlongSpline), upVector);
+			transform.LookAt(transform.position + GetDirection(distanceAlongSpline), upVector);
 		}
 
 		private Vector3 GetValue(float ratio)

@@ -30,6 +30,18 @@ namespace Quests
             return completed;
         }
 
+        /// <summary>
+        /// A replayed quest starts the group over, with no objective counted as complete.
+        /// </summary>
+        public override void Reset()
+        {
+            base.Reset();
+            for(int i =0; i < m_completed.Count; i++)
+            {
+                m_completed[i] = false;
+            }
+        }
+
         protected override void Save()
         {
             base.Save();
