@@ -104,6 +104,7 @@ namespace Core.Ads
         private float m_adReloadTime = AD_RELOAD_WAIT_TIME;
 
         private IEnumerator m_skippedWaitCoroutine;
+        private IEnumerator m_waitLoadBannerCoroutine;
 
 
         //ads delegates
@@ -478,11 +479,12 @@ namespace Core.Ads
             m_currentAdRewardLocation = location;
             Dispatcher.SendEvent("ad_reward_displayed", "location", m_currentAdRewardLocation);
             // A skip wait left over from the previous ad would otherwise fire Skipped into the new
-            // callback. Its flags are cleared too, so a stale close or reward cannot settle the
-            // new ad.
+            // callback. The previous ad is reported Skipped to its own callback now, and the
+            // flags are cleared, so a stale close or reward cannot settle the new ad.
             if (m_skippedWaitCoroutine != null)
             {
                 StopCoroutine(m_skippedWaitCoroutine);
+                CallRewardCallback(VideoResult.Skipped);
                 m_skippedWaitCoroutine = null;
                 m_rewardAdClosed = false;
                 m_rewardAdRewarded = false;
@@ -661,8 +663,12 @@ namespace Core.Ads
         private void FailedLoadBanner()
         {
             m_bannerLoadingOrShowing = false;
-            StopCoroutine(WaitLoadBanner());
-            StartCoroutine(WaitLoadBanner());
+            if (m_waitLoadBannerCoroutine != null)
+            {
+                StopCoroutine(m_waitLoadBannerCoroutine);
+            }
+            m_waitLoadBannerCoroutine = WaitLoadBanner();
+            StartCoroutine(m_waitLoadBannerCoroutine);
         }
         #endregion
 
@@ -713,14 +719,15 @@ namespace Core.Ads
         /// </summary>
         public void GiveFreeNoAdsTime(long timeToAdd)
         {
-            if (m_freeNoAdsEndTime > 0L) // user already has free no ads time, just add to the end time
+            if (DoesUserHaveFreeAdTime()) // user already has free no ads time, just add to the end time
             {
                 m_freeNoAdsEndTime += timeToAdd;
             }
             else // first time giving free ads time, set the end time
             {
-                // This branch runs only when the end time is zero or less. The old value is added
-                // in as well, so a negative stored value shortens the new period.
+                // This branch runs only when the end time is zero or less, an expired one having
+                // been reset to 0. The old value is added in as well, so a negative stored value
+                // shortens the new period.
                 m_freeNoAdsEndTime = timeToAdd + m_freeNoAdsEndTime + Date.GetEpochTimeMills();
             }
             LoadBanner();
@@ -858,9 +865,9 @@ namespace Core.Ads
             m_bannerLoaded = true;
             m_adReloadTime = AD_RELOAD_WAIT_TIME;
 
-            // Banners may have been disabled while the load was in flight. The banner is dropped
-            // here so it never stays on screen.
-            if (!m_bannerAdsEnabled)
+            // Ads or banners may have been disabled, or free ad time given, while the load was in
+            // flight. The banner is dropped here so it never stays on screen.
+            if (!m_adsEnabled || !m_bannerAdsEnabled || DoesUserHaveFreeAdTime())
             {
                 m_bannerAdsProvider.DestroyBanner();
                 m_bannerLoaded = false;
