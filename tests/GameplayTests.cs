@@ -200,6 +200,15 @@ namespace Tests
 			EngineLoop.Step(1f);
 			Assert.Equal(1, finished);
 
+			// Started half way in, a pingpong turns back at the end rather than jumping to the start.
+			PatternMovement halfway = AddTween(PatternMovement.TYPE.POSITION, Vector3.zero, new Vector3(10, 0, 0), loops: 1, pingpong: true);
+			EngineLoop.SetField(halfway, "m_initialTime", 0.5f);
+			halfway.Play(null);
+			EngineLoop.Step(0.75f);
+			Assert.Equal(new Vector3(7.5f, 0, 0), halfway.transform.localPosition);
+			EngineLoop.Step(0.5f);
+			Assert.Equal(new Vector3(2.5f, 0, 0), halfway.transform.localPosition);
+
 			PatternMovement backwards = AddTween(PatternMovement.TYPE.POSITION, Vector3.zero, new Vector3(10, 0, 0));
 			backwards.PlayBackwards(null);
 			EngineLoop.Step(0.25f);

@@ -185,11 +185,13 @@ namespace Gameplay
 					m_timer += Time.deltaTime * m_speedMultiplier;
 
 					float clampedTimer = m_timer;
+					// A positive initial time starts each run that far in and wraps past the end,
+					// so loops stay seamless. A pingpong turns back at the end instead.
 					if (clampedTimer > m_duration)
 					{
 						if (m_initialTime > 0)
 						{
-							clampedTimer -= m_duration;
+							clampedTimer = m_pingpong ? 2 * m_duration - clampedTimer : clampedTimer - m_duration;
 						}
 					}
 
