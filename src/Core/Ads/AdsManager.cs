@@ -203,9 +203,6 @@ namespace Core.Ads
 
         private void ClasifyPlacementProvider(out AdsProviderBase providerObject, string providerName)
         {
-
-            string provider = providerName.ToLower();
-
             providerObject = new AdsProviderBase();
         }
 
@@ -674,7 +671,7 @@ namespace Core.Ads
 
         private IEnumerator WaitLoadInterstitial()
         {
-            yield return new WaitForSeconds(5.0f);
+            yield return new WaitForSeconds(AD_RELOAD_WAIT_TIME);
             LoadInterstitial();
         }
 
@@ -800,7 +797,7 @@ namespace Core.Ads
 
         /// <summary>
         /// The pending caller is released at once so it is not left waiting on an ad that will
-        /// never show. The reload uses a fixed 5 s delay, not the banner backoff.
+        /// never show. The reload waits a fixed AD_RELOAD_WAIT_TIME, not the banner backoff.
         /// </summary>
         private void InterstitialLoadFailedEvent(string error)
         {
