@@ -6,9 +6,6 @@ namespace Core.Utils
 {
     public class RandomAINameManager : MonoSingleton<RandomAINameManager>
     {
-        public RandomAINameManager()
-        {
-        }
         /// <summary>
         /// Reseeds Unity's global random state from the tick count, which also changes the sequence
         /// for every later UnityEngine.Random user. The list is then shuffled once per instance.
